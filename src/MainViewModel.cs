@@ -172,7 +172,7 @@ namespace NetflixBrowser.ViewModels
             {
                 if (args.Error != null)
                 {
-                    Debug.WriteLine("Requesting titles failed. " + args.Error.Message);
+                    Debug.WriteLine("Requesting Genres failed. " + args.Error.Message);
                 }
                 else
                 {
