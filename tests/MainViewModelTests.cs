@@ -24,9 +24,9 @@ public class MainViewModelTests
         CatalogService.Serve(new Catalog { Titles = Titles, Genres = Titles.Take(3).SelectMany(t => t.Genres).ToArray() }, 8766);
     }
 
-    static string State(IEnumerable<Title> topTitles, IEnumerable<Title> newTitles, IEnumerable<Genre> genres)
+    static string State(IEnumerable<Title> titles, IEnumerable<Genre> genres)
     {
-        return string.Join(" ", topTitles.Concat(newTitles).Select(t => t.Id + t.Genres[0].Name + t.Languages[0].Name).Concat(genres.Select(g => g.Name)));
+        return string.Join(" ", titles.Select(t => t.Id + t.Genres[0].Name + t.Languages[0].Name).Concat(genres.Select(g => g.Name)));
     }
 
     [Theory]
@@ -40,8 +40,8 @@ public class MainViewModelTests
         typeof(MainViewModel).GetMethod(load).Invoke(viewModel, null);
         Assert.True(SpinWait.SpinUntil(() => viewModel.IsDataLoaded && viewModel.TopTitles.Count == topTitles
             && viewModel.NewTitles.Count == newTitles && viewModel.Genres.Count == genres, 9000));
-        Assert.Equal(State(Titles.Take(topTitles), Titles.Take(30).Reverse().Take(newTitles), Titles.Take(genres).SelectMany(t => t.Genres)),
-            State(viewModel.TopTitles, viewModel.NewTitles, viewModel.Genres));
+        Assert.Equal(State(Titles.Take(topTitles).Concat(Titles.Take(30).Reverse().Take(newTitles)), Titles.Take(genres).SelectMany(t => t.Genres)),
+            State(viewModel.TopTitles.Concat(viewModel.NewTitles), viewModel.Genres));
     }
 
     [Fact]
@@ -53,6 +53,6 @@ public class MainViewModelTests
         viewModel.LoadData();
         Assert.True(SpinWait.SpinUntil(() => new[] { "TopTitles", "NewTitles", "Genres" }.All(name => output.ToString().Contains("Requesting " + name + " failed.")), 9000));
         Assert.False(viewModel.IsDataLoaded);
-        Assert.Equal("", State(viewModel.TopTitles, viewModel.NewTitles, viewModel.Genres));
+        Assert.Equal("", State(viewModel.TopTitles.Concat(viewModel.NewTitles), viewModel.Genres));
     }
 }
